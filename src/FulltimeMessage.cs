@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Carries no data; the type alone is the message.
+/// </summary>
+public class FulltimeMessage
+{
+    // nothing
+}
