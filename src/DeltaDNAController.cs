@@ -18,12 +18,19 @@ public class DeltaDNAController : PMMonoSingleton<DeltaDNAController> {
         Singleton<DDNA>.Instance.StartSDK();
 		Singleton<DDNA>.Instance.ClientVersion = Application.version;
 
+		PMMonoSingleton<MeltaLorMessageService>.Instance.Subscribe<MetricMessage>(OnMetricsEvent);
+
 		// Keeps the analytics controller alive across scene loads.
 		DontDestroyOnLoad(this);
 	}
     
     protected override void _OnDestroy()
 	{
+		// The service may already be destroyed while the app closes.
+		if (PMMonoSingleton<MeltaLorMessageService>.Instance != null)
+		{
+			PMMonoSingleton<MeltaLorMessageService>.Instance.Unsubscribe<MetricMessage>(OnMetricsEvent);
+		}
         base._OnDestroy();
 	}
 

@@ -19,6 +19,7 @@ public class IronSourceIncentivisedAdsProvider : MonoBehaviour, IIncentivisedAds
     {
         // ironSource events are static, so these subscriptions keep references to this component.
         RegisterBannerAdEvents();
+        RegisterRewardVideoAdEvents();
         RegisterInterstitialEvents();
         Debug.Log("IronSource: Start");
     }

@@ -1,8 +1,6 @@
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
-using Photon;
-
 using UnityEngine;
 
 using TMPro;

@@ -1,0 +1,70 @@
+// Stands in for DOTween (linear float tweens, run by the engine's frame loop) and namespaces named only in usings.
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace DG.Tweening.Core
+{
+    public delegate void DOSetter<T>(T value);
+}
+
+namespace DG.Tweening.Plugins.Options
+{
+}
+
+namespace Pixelplacement
+{
+}
+
+namespace UnityEngine.EventSystems
+{
+}
+
+namespace DG.Tweening
+{
+    using DG.Tweening.Core;
+
+    public static class DOTween
+    {
+        private class Tween
+        {
+            public DOSetter<float> Setter;
+            public float From, To, Duration, Elapsed;
+        }
+
+        private static readonly List<Tween> running = new List<Tween>();
+
+        static DOTween()
+        {
+            Engine.FrameStarted += Advance;
+            Engine.Resetting += running.Clear;
+        }
+
+        public static void To(DOSetter<float> setter, float startValue, float endValue, float duration)
+        {
+            setter(startValue);
+            if (duration <= 0f)
+            {
+                setter(endValue);
+                return;
+            }
+            running.Add(new Tween { Setter = setter, From = startValue, To = endValue, Duration = duration });
+        }
+
+        private static void Advance()
+        {
+            foreach (Tween tween in running.ToArray())
+            {
+                tween.Elapsed += Time.deltaTime;
+                if (tween.Elapsed >= tween.Duration)
+                {
+                    running.Remove(tween);
+                    tween.Setter(tween.To);
+                }
+                else
+                {
+                    tween.Setter(tween.From + (tween.To - tween.From) * (tween.Elapsed / tween.Duration));
+                }
+            }
+        }
+    }
+}
