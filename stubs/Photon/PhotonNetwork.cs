@@ -1,6 +1,5 @@
-// Stand-in for Photon PUN's PhotonNetwork: the client library and its game server in one process, for one client.
-// The server's rooms live here; operations answer on a later frame, through callbacks sent by name to every live
-// MonoBehaviour at the start of the next frame. The host can drop the connection as a client timeout would.
+// Stand-in for Photon PUN's PhotonNetwork: the client library and its game server (the rooms) in one process, for one
+// client. Operations answer on a later frame: callbacks go by name to every live MonoBehaviour at the next frame's start.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -11,7 +10,6 @@ public static class PhotonNetwork
 
     public static event EventCallback OnEventCall;
 
-    internal const string Region = "local";
     internal static Dictionary<int, PhotonView> views;
     static List<Room> rooms;
     static List<Action> queue;
@@ -88,43 +86,25 @@ public static class PhotonNetwork
 
     public static bool JoinRandomRoom()
     {
-        if (!InLobby("JoinRandomRoom"))
-            return false;
-        Post(() =>
+        return OnMaster("JoinRandomRoom", () =>
         {
-            if (!connected || room != null)
-                return;
             Room found = rooms.Find(r => r.IsOpen && r.IsVisible && (r.MaxPlayers == 0 || r.PlayerCount < r.MaxPlayers));
             if (found != null)
                 Enter(found, false);
             else
-            {
                 Send("OnPhotonRandomJoinFailed", (object)new object[] { (short)32760, "No match found" });
-            }
         });
-        return true;
     }
 
     public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
     {
-        if (!InLobby("CreateRoom"))
-            return false;
-        Post(() =>
+        return OnMaster("CreateRoom", () =>
         {
-            if (!connected || room != null)
-                return;
-            string name = roomName ?? Guid.NewGuid().ToString();
-            if (rooms.Exists(r => r.Name == name))
-            {
-                Send("OnPhotonCreateRoomFailed", (object)new object[] { (short)32766, "A game with the specified id already exist." });
-                return;
-            }
-            Room created = new Room(name, roomOptions != null ? roomOptions.MaxPlayers : 0);
+            Room created = new Room(roomName ?? Guid.NewGuid().ToString(), roomOptions != null ? roomOptions.MaxPlayers : 0);
             created.master = player;
             rooms.Add(created);
             Enter(created, true);
         });
-        return true;
     }
 
     public static bool LeaveRoom()
@@ -147,7 +127,7 @@ public static class PhotonNetwork
             Post(() =>
             {
                 if (connected && room == null)
-                    Send(autoJoinLobby ? "OnJoinedLobby" : "OnConnectedToMaster");
+                    ToMaster();
             });
         });
         return true;
@@ -175,14 +155,10 @@ public static class PhotonNetwork
     }
 
     public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group)
-    {
-        return Spawn(prefabName, position, rotation, player, player);
-    }
+        => Spawn(prefabName, position, rotation, player, player);
 
     public static GameObject InstantiateSceneObject(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data)
-    {
-        return Spawn(prefabName, position, rotation, null, room != null ? room.master : null);
-    }
+        => Spawn(prefabName, position, rotation, null, room != null ? room.master : null);
 
     public static void Destroy(GameObject targetGo)
     {
@@ -196,18 +172,14 @@ public static class PhotonNetwork
         UnityEngine.Object.Destroy(targetGo);
     }
 
-    public static void LoadLevel(string levelName)
-    {
-        UnityEngine.SceneManagement.SceneManager.LoadScene(levelName);
-    }
+    public static void LoadLevel(string levelName) => UnityEngine.SceneManagement.SceneManager.LoadScene(levelName);
 
     /// <summary>Host side: the connection drops as a client timeout would; the server keeps this client's place in its room.</summary>
     public static void DropConnection()
     {
         if (!connected && !connecting)
             return;
-        connected = false;
-        connecting = false;
+        connected = connecting = false;
         Post(() =>
         {
             Send("OnConnectionFail", DisconnectCause.DisconnectByClientTimeout);
@@ -217,22 +189,24 @@ public static class PhotonNetwork
         });
     }
 
-    internal static void Post(Action action)
-    {
-        queue.Add(action);
-    }
+    internal static void Post(Action action) => queue.Add(action);
 
-    internal static void Send(string callback, params object[] args)
-    {
-        Engine.SendToAll(callback, args);
-    }
+    internal static void Send(string callback, params object[] args) => Engine.SendToAll(callback, args);
 
-    static bool InLobby(string operation)
+    /// <summary>An operation on the master server, answered on a later frame if the client is still there then.</summary>
+    static bool OnMaster(string operation, Action answer)
     {
-        if (connected && !connecting && room == null)
-            return true;
-        Debug.LogError(operation + ": the client is not on the master server.");
-        return false;
+        if (!connected || room != null)
+        {
+            Debug.LogError(operation + ": the client is not on the master server.");
+            return false;
+        }
+        Post(() =>
+        {
+            if (connected && room == null)
+                answer();
+        });
+        return true;
     }
 
     static void Connect(Room rejoin)
@@ -243,16 +217,18 @@ public static class PhotonNetwork
             if (!connecting)
                 return;
             connecting = false;
-            connected = true;
-            wasConnected = true;
+            connected = wasConnected = true;
             if (rejoin != null)
                 Enter(rejoin, false);
             else
-            {
-                Server = ServerConnection.MasterServer;
-                Send(autoJoinLobby ? "OnJoinedLobby" : "OnConnectedToMaster");
-            }
+                ToMaster();
         });
+    }
+
+    static void ToMaster()
+    {
+        Server = ServerConnection.MasterServer;
+        Send(autoJoinLobby ? "OnJoinedLobby" : "OnConnectedToMaster");
     }
 
     static void Enter(Room target, bool created)
@@ -302,14 +278,8 @@ public static class PhotonNetwork
         queue = new List<Action>();
         foreach (Action action in now)
         {
-            try
-            {
-                action();
-            }
-            catch (Exception e)
-            {
-                Debug.LogError(e);
-            }
+            try { action(); }
+            catch (Exception e) { Debug.LogError(e); }
         }
     }
 
@@ -318,15 +288,12 @@ public static class PhotonNetwork
         views = new Dictionary<int, PhotonView>();
         rooms = new List<Room>();
         queue = new List<Action>();
-        keptRoom = null;
-        connecting = false;
-        wasConnected = false;
+        room = keptRoom = null;
+        connected = connecting = wasConnected = false;
+        Server = ServerConnection.MasterServer;
         serverStart = -1;
         lastViewId = 1000;
         OnEventCall = null;
-        connected = false;
-        Server = ServerConnection.MasterServer;
-        room = null;
         player = new PhotonPlayer(-1);
         autoJoinLobby = true;
         automaticallySyncScene = false;
@@ -337,5 +304,5 @@ public class NetworkingPeer
 {
     internal NetworkingPeer() { }
 
-    public string CloudRegion => PhotonNetwork.connected ? PhotonNetwork.Region : "none";
+    public string CloudRegion => PhotonNetwork.connected ? "local" : "none";
 }

@@ -1,7 +1,8 @@
-// Stand-in for Photon PUN's room and player types: Room (kept by the server in PhotonNetwork, with its event cache and
-// buffered RPCs), RoomOptions, TypedLobby, RaiseEventOptions, PhotonPlayer and its score extensions, the enums,
+// Stand-in for Photon PUN's rooms and players: Room (the server's room, with its event cache and buffered RPCs),
+// RoomOptions, TypedLobby, RaiseEventOptions, PhotonPlayer and its score extensions, the enums,
 // ExitGames.Client.Photon.Hashtable and PunTeams.Team.
 using System.Collections.Generic;
+using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 public class Room
 {
@@ -17,32 +18,23 @@ public class Room
         MaxPlayers = maxPlayers;
         IsOpen = true;
         IsVisible = true;
-        CustomProperties = new ExitGames.Client.Photon.Hashtable();
+        CustomProperties = new Hashtable();
     }
 
     public string Name { get; private set; }
     public int MaxPlayers { get; set; }
     public bool IsOpen { get; set; }
     public bool IsVisible { get; set; }
-    public ExitGames.Client.Photon.Hashtable CustomProperties { get; private set; }
+    public Hashtable CustomProperties { get; private set; }
 
     public int PlayerCount => players.Count;
 
-    /// <summary>Merges the properties (a null value removes its key) unless an expected value differs; the change is
-    /// announced with OnPhotonCustomRoomPropertiesChanged on a later frame.</summary>
-    public bool SetCustomProperties(ExitGames.Client.Photon.Hashtable propertiesToSet, ExitGames.Client.Photon.Hashtable expectedValues, bool webForward)
+    /// <summary>Merges the properties (a null value removes its key); OnPhotonCustomRoomPropertiesChanged follows.</summary>
+    public bool SetCustomProperties(Hashtable propertiesToSet, Hashtable expectedValues, bool webForward)
     {
         if (propertiesToSet == null || !PhotonNetwork.connected || PhotonNetwork.room != this)
             return false;
-        if (expectedValues != null)
-        {
-            foreach (KeyValuePair<object, object> e in expectedValues)
-            {
-                if (!Equals(CustomProperties[e.Key], e.Value))
-                    return false;
-            }
-        }
-        ExitGames.Client.Photon.Hashtable changed = new ExitGames.Client.Photon.Hashtable();
+        Hashtable changed = new Hashtable();
         foreach (KeyValuePair<object, object> p in propertiesToSet)
         {
             changed[p.Key] = p.Value;
@@ -75,14 +67,14 @@ public class PhotonPlayer
     {
         ID = id;
         NickName = "";
-        CustomProperties = new ExitGames.Client.Photon.Hashtable();
+        CustomProperties = new Hashtable();
     }
 
     /// <summary>The actor number in the current room; -1 outside rooms.</summary>
     public int ID { get; internal set; }
     public string NickName { get; set; }
     public object TagObject { get; set; }
-    public ExitGames.Client.Photon.Hashtable CustomProperties { get; private set; }
+    public Hashtable CustomProperties { get; private set; }
 
     public bool IsMasterClient => PhotonNetwork.room != null && PhotonNetwork.room.master == this;
 }
@@ -91,21 +83,11 @@ public static class ScoreExtensions
 {
     const string Key = "score";
 
-    public static int GetScore(this PhotonPlayer player)
-    {
-        object score = player.CustomProperties[Key];
-        return score is int ? (int)score : 0;
-    }
+    public static int GetScore(this PhotonPlayer player) => player.CustomProperties[Key] is int score ? score : 0;
 
-    public static void SetScore(this PhotonPlayer player, int newScore)
-    {
-        player.CustomProperties[Key] = newScore;
-    }
+    public static void SetScore(this PhotonPlayer player, int newScore) => player.CustomProperties[Key] = newScore;
 
-    public static void AddScore(this PhotonPlayer player, int scoreToAdd)
-    {
-        player.SetScore(player.GetScore() + scoreToAdd);
-    }
+    public static void AddScore(this PhotonPlayer player, int scoreToAdd) => player.SetScore(player.GetScore() + scoreToAdd);
 }
 
 public enum PhotonTargets { All, Others, MasterClient, AllBuffered }

@@ -1,7 +1,8 @@
-// Stand-in for Photon PUN's networked-object side: PhotonView (view ids, ownership, RPCs), Photon.MonoBehaviour and
-// Photon.PunBehaviour (the callbacks as virtual methods), PhotonStream, PhotonMessageInfo, IPunObservable and PunRPC.
+// Stand-in for Photon PUN's networked objects: PhotonView (view ids, ownership, RPCs), Photon.MonoBehaviour,
+// Photon.PunBehaviour (the callbacks as virtual methods), PhotonStream, PhotonMessageInfo, IPunObservable, PunRPC.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -61,15 +62,9 @@ public class PhotonView : Component
 
     static bool IsRpc(Type type, string methodName)
     {
-        for (Type t = type; t != null; t = t.BaseType)
-        {
-            foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (m.Name == methodName && m.IsDefined(typeof(PunRPC), false))
-                    return true;
-            }
-        }
-        return false;
+        BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+        return type.GetMethods(flags).Any(m => m.Name == methodName && m.IsDefined(typeof(PunRPC), true))
+            || (type.BaseType != null && IsRpc(type.BaseType, methodName));
     }
 }
 
@@ -84,22 +79,13 @@ public interface IPunObservable
 /// <summary>What a view writes for the others, or reads from the owner: a queue read back in the order written.</summary>
 public class PhotonStream : Queue<object>
 {
-    public PhotonStream(bool write, object[] incomingData) : base(incomingData ?? new object[0])
-    {
-        isWriting = write;
-    }
+    public PhotonStream(bool write, object[] incomingData) : base(incomingData ?? new object[0]) => isWriting = write;
 
     public bool isWriting { get; private set; }
 
-    public void SendNext(object obj)
-    {
-        Enqueue(obj);
-    }
+    public void SendNext(object obj) => Enqueue(obj);
 
-    public object ReceiveNext()
-    {
-        return Dequeue();
-    }
+    public object ReceiveNext() => Dequeue();
 }
 
 public class PhotonMessageInfo

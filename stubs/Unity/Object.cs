@@ -12,7 +12,7 @@ namespace UnityEngine
     {
         internal bool m_destroyed;
 
-        public string name { get; set; }
+        public virtual string name { get; set; }
 
         static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.m_destroyed; }
 
@@ -122,7 +122,6 @@ namespace UnityEngine
         {
             Component c = (Component)Activator.CreateInstance(type);
             c.m_gameObject = this;
-            c.name = name;
             m_components.Add(c);
             if (m_awake)
             {
@@ -177,6 +176,7 @@ namespace UnityEngine
         internal GameObject m_gameObject;
 
         public GameObject gameObject { get { return m_gameObject; } }
+        public override string name { get { return m_gameObject.name; } set { m_gameObject.name = value; } }
         public Transform transform { get { return m_gameObject.transform; } }
         public string tag { get { return m_gameObject.tag; } }
 
