@@ -28,7 +28,7 @@ namespace DG.Tweening
         private class Tween
         {
             public DOSetter<float> Setter;
-            public float From, To, Duration, Elapsed;
+            public float From, To, Duration, Start;
         }
 
         private static readonly List<Tween> running = new List<Tween>();
@@ -47,22 +47,22 @@ namespace DG.Tweening
                 setter(endValue);
                 return;
             }
-            running.Add(new Tween { Setter = setter, From = startValue, To = endValue, Duration = duration });
+            running.Add(new Tween { Setter = setter, From = startValue, To = endValue, Duration = duration, Start = Time.time });
         }
 
         private static void Advance()
         {
             foreach (Tween tween in running.ToArray())
             {
-                tween.Elapsed += Time.deltaTime;
-                if (tween.Elapsed >= tween.Duration)
+                float elapsed = Time.time - tween.Start;
+                if (elapsed >= tween.Duration)
                 {
                     running.Remove(tween);
                     tween.Setter(tween.To);
                 }
                 else
                 {
-                    tween.Setter(tween.From + (tween.To - tween.From) * (tween.Elapsed / tween.Duration));
+                    tween.Setter(tween.From + (tween.To - tween.From) * (elapsed / tween.Duration));
                 }
             }
         }

@@ -27,7 +27,7 @@ namespace UnityEngine
         /// <summary>Starts the app anew: every object goes, and time and saved prefs start from zero.</summary>
         public static void Reset()
         {
-            s_objects.ForEach(go => go.m_destroyed = true);
+            s_objects.SelectMany(go => go.m_components.Append<Object>(go)).ToList().ForEach(o => o.m_destroyed = true);
             s_objects.Clear();
             s_toDestroy.Clear();
             s_scenes.Clear();

@@ -1,0 +1,65 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Drives the example's scenes as a user would: boot, connect, wait for the match.</summary>
+static class Play
+{
+    public static T Find<T>() where T : UnityEngine.Object
+    {
+        return UnityEngine.Object.FindObjectOfType<T>();
+    }
+
+    public static int Count<T>()
+    {
+        return Engine.Live().Count(go => go.GetComponent<T>() != null);
+    }
+
+    /// <summary>Boots, presses Connect and waits until the Arena has loaded and its first frames have run.</summary>
+    public static void ToArena()
+    {
+        Scenes.Boot();
+        Find<LauncherUI>().OnConnectClicked();
+        Engine.Run(10.5f);
+    }
+
+    /// <summary>Then waits for the start time, the countdown clip and the bots.</summary>
+    public static void ToMatch()
+    {
+        ToArena();
+        Engine.Run(8.5f);
+    }
+
+    public static string Logged(Action action)
+    {
+        TextWriter console = Console.Out;
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return log.ToString();
+    }
+
+    public static T Get<T>(object target, string field)
+    {
+        for (Type t = target.GetType(); t != null; t = t.BaseType)
+        {
+            var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
+            if (f != null)
+            {
+                return (T)f.GetValue(target);
+            }
+        }
+        throw new MissingFieldException(field);
+    }
+}
