@@ -324,6 +324,7 @@ public class ArenaTests
     public void ContinueShowsTheAdAndTheLauncherShowsTheNewCrowns()
     {
         Play.ToMatch();
+        PhotonNetwork.player.SetScore(3);
         EndByKillingTheBots();
         Play.Find<GameUI>().OnContinueButtonPressed();
         string log = Play.Logged(() => Engine.Run(0.5f));

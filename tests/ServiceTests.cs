@@ -41,6 +41,8 @@ public class ServiceTests
         Engine.Call(provider, "RewardedVideoAdRewardedEvent", new IronSourcePlacement("Default", "coins", 10));
         Assert.Empty(paid);
         Engine.Call(provider, "RewardedVideoAdClosedEvent");
+        Engine.Call(provider, "RewardedVideoAdOpenedEvent");
+        Engine.Call(provider, "RewardedVideoAdClosedEvent");
         Assert.Equal(new[] { 10.0 }, paid);
     }
 

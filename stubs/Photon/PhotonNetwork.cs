@@ -79,7 +79,7 @@ public static class PhotonNetwork
         Post(() =>
         {
             if (connected && room == null)
-                Enter(kept, false);
+                Enter(kept);
         });
         return true;
     }
@@ -90,7 +90,7 @@ public static class PhotonNetwork
         {
             Room found = rooms.Find(r => r.IsOpen && r.IsVisible && (r.MaxPlayers == 0 || r.PlayerCount < r.MaxPlayers));
             if (found != null)
-                Enter(found, false);
+                Enter(found);
             else
                 Send("OnPhotonRandomJoinFailed", (object)new object[] { (short)32760, "No match found" });
         });
@@ -103,7 +103,7 @@ public static class PhotonNetwork
             Room created = new Room(roomName ?? Guid.NewGuid().ToString(), roomOptions != null ? roomOptions.MaxPlayers : 0);
             created.master = player;
             rooms.Add(created);
-            Enter(created, true);
+            Enter(created);
         });
     }
 
@@ -219,7 +219,7 @@ public static class PhotonNetwork
             connecting = false;
             connected = wasConnected = true;
             if (rejoin != null)
-                Enter(rejoin, false);
+                Enter(rejoin);
             else
                 ToMaster();
         });
@@ -231,7 +231,7 @@ public static class PhotonNetwork
         Send(autoJoinLobby ? "OnJoinedLobby" : "OnConnectedToMaster");
     }
 
-    static void Enter(Room target, bool created)
+    static void Enter(Room target)
     {
         if (!target.players.Contains(player))
         {
@@ -241,8 +241,6 @@ public static class PhotonNetwork
         room = target;
         keptRoom = null;
         Server = ServerConnection.GameServer;
-        if (created)
-            Send("OnCreatedRoom");
         Send("OnJoinedRoom");
         foreach (var e in target.events.ToArray())
             OnEventCall?.Invoke(e.code, e.content, e.sender);

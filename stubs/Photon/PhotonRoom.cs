@@ -75,8 +75,6 @@ public class PhotonPlayer
     public string NickName { get; set; }
     public object TagObject { get; set; }
     public Hashtable CustomProperties { get; private set; }
-
-    public bool IsMasterClient => PhotonNetwork.room != null && PhotonNetwork.room.master == this;
 }
 
 public static class ScoreExtensions

@@ -164,11 +164,6 @@ namespace UnityEngine
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
             }
         }
-
-        public void SendMessage(string methodName)
-        {
-            SendMessage(methodName, null, SendMessageOptions.DontRequireReceiver);
-        }
     }
 
     public class Component : Object
@@ -178,12 +173,10 @@ namespace UnityEngine
         public GameObject gameObject { get { return m_gameObject; } }
         public override string name { get { return m_gameObject.name; } set { m_gameObject.name = value; } }
         public Transform transform { get { return m_gameObject.transform; } }
-        public string tag { get { return m_gameObject.tag; } }
 
         public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
         public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
         public T GetComponentInParent<T>() { return m_gameObject.GetComponentInParent<T>(); }
-        public T[] GetComponentsInChildren<T>() { return m_gameObject.GetComponentsInChildren<T>(); }
     }
 
     public class Behaviour : Component
@@ -247,7 +240,6 @@ namespace UnityEngine
         public Transform parent { get { return m_parent; } }
         public Transform root { get { return m_parent == null ? this : m_parent.root; } }
         public int childCount { get { return m_children.Count; } }
-        public Transform GetChild(int index) { return m_children[index]; }
 
         public Vector3 position
         {
@@ -278,7 +270,6 @@ namespace UnityEngine
 
         public Vector3 forward { get { return rotation * Vector3.forward; } }
         public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
 
         Vector3 TransformPoint(Vector3 p)
         {
