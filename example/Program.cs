@@ -130,12 +130,12 @@ public static class Program
     {
         switch (c)
         {
-            case TextMeshProUGUI text: return string.Format("{0}: \"{1}\"", Path(c), Regex.Replace(text.text, "<[^>]+>", ""));
+            case TextMeshProUGUI text: return string.Format("{0}: \"{1}\"", Path(c), Plain(text.text));
             case Slider slider: return string.Format("{0}: {1:F2}", Path(c), slider.value);
             case Image image: return string.Format("{0}: [{1}]", Path(c), image.sprite == null ? "none" : image.sprite.name);
             case Animator animator when animator.parameters.Count > 0:
                 return string.Format("{0} animator: {1}", c.name, string.Join(", ", animator.parameters.Select(p => p.Key + "=" + p.Value)));
-            case LeaderboardName row: return string.Format("{0}: {1}{2} {3}", c.name, row.m_playerPosition.text, Regex.Replace(row.m_playerName.text, "<[^>]+>", ""), row.m_playerScore.text);
+            case LeaderboardName row: return string.Format("{0}: {1}{2} {3}", c.name, row.m_playerPosition.text, Plain(row.m_playerName.text), row.m_playerScore.text);
             case ScrollSnapRect scroll: return string.Format("{0}: page {1} of {2}", c.name, scroll.CurrentPage, scroll.m_container.childCount);
             case TargetIndicator indicator:
                 return string.Format("{0}: {1} at {2}, turned {3:F0}", c.name, c.GetComponent<CanvasGroup>().alpha > 0 ? "shown" : "hidden", c.transform.position, c.transform.eulerAngles.z);
@@ -147,6 +147,12 @@ public static class Program
             case Camera camera: return string.Format("Camera at {0}, facing {1}", c.transform.position, c.transform.eulerAngles);
         }
         return null;
+    }
+
+    /// <summary>The text as drawn: rich-text tags are not shown.</summary>
+    static string Plain(string text)
+    {
+        return Regex.Replace(text, "<[^>]+>", "");
     }
 
     static string Name(BrawlBaseController brawler)

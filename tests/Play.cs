@@ -52,14 +52,6 @@ static class Play
 
     public static T Get<T>(object target, string field)
     {
-        for (Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                return (T)f.GetValue(target);
-            }
-        }
-        throw new MissingFieldException(field);
+        return (T)Scenes.Field(target, field).GetValue(target);
     }
 }
