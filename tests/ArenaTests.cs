@@ -333,5 +333,11 @@ public class ArenaTests
         Assert.Contains("IronSource InterstitialAdShowSucceededEvent", log);
         Assert.Equal(0, PhotonNetwork.player.GetScore());
         Assert.Equal("Crowns: 5", Play.Get<TextMeshProUGUI>(Play.Find<LauncherUI>(), "m_crownsOwned").text);
+
+        Play.Find<LauncherUI>().OnConnectClicked();
+        Engine.Run(19f);
+        BrawlAIController[] bots = Engine.Live().Select(go => go.GetComponent<BrawlAIController>()).Where(b => b != null).ToArray();
+        Assert.Equal(PhotonNetwork.room.MaxPlayers - 1, bots.Length);
+        Assert.All(bots, b => Assert.Contains(b, PMBotManager.Bots));
     }
 }

@@ -316,6 +316,7 @@ namespace UnityEngine
                     Call(b, "OnDestroy");
                 }
             }
+            components.ForEach(c => c.m_destroyed = true);
             if (obj is GameObject root)
             {
                 root.transform.SetParent(null, false);
@@ -329,7 +330,6 @@ namespace UnityEngine
             {
                 ((Component)obj).gameObject.m_components.Remove((Component)obj);
             }
-            components.ForEach(c => c.m_destroyed = true);
         }
     }
 
