@@ -239,7 +239,7 @@ public class ArenaTests
     public void EnergyPickupsFeedThePlayerAndOnlyLogForBots()
     {
         Play.ToArena();
-        EnergyPickup[] pickups = Engine.Live().Select(go => go.GetComponent<EnergyPickup>()).Where(p => p != null).ToArray();
+        EnergyPickup[] pickups = Play.All<EnergyPickup>();
         Player.transform.position = pickups[0].transform.position;
         Engine.Frame();
         Assert.Equal(70f, Player.Energy);
@@ -336,7 +336,7 @@ public class ArenaTests
 
         Play.Find<LauncherUI>().OnConnectClicked();
         Engine.Run(19f);
-        BrawlAIController[] bots = Engine.Live().Select(go => go.GetComponent<BrawlAIController>()).Where(b => b != null).ToArray();
+        BrawlAIController[] bots = Play.All<BrawlAIController>();
         Assert.Equal(PhotonNetwork.room.MaxPlayers - 1, bots.Length);
         Assert.All(bots, b => Assert.Contains(b, PMBotManager.Bots));
     }

@@ -37,7 +37,7 @@ public class LauncherTests
         Engine.Run(0.1f);
         CharacterSelection selection = Play.Find<CharacterSelection>();
         Assert.Equal(new[] { "RedAvatar", "BlueAvatar", "GreenAvatar", "GoldAvatar" },
-            Engine.Live().Select(go => go.GetComponent<CharSelectAvatarElement>()).Where(e => e != null).Select(e => Play.Get<Image>(e, "m_avatarImg").sprite.name));
+            Play.All<CharSelectAvatarElement>().Select(e => Play.Get<Image>(e, "m_avatarImg").sprite.name));
         ScrollSnapRect scroll = Play.Find<ScrollSnapRect>();
         Assert.Equal(1, scroll.CurrentPage);
 

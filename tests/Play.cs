@@ -14,9 +14,15 @@ static class Play
         return UnityEngine.Object.FindObjectOfType<T>();
     }
 
-    public static int Count<T>()
+    /// <summary>The component T of every live object that has one.</summary>
+    public static T[] All<T>() where T : class
     {
-        return Engine.Live().Count(go => go.GetComponent<T>() != null);
+        return Engine.Live().Select(go => go.GetComponent<T>()).Where(c => c != null).ToArray();
+    }
+
+    public static int Count<T>() where T : class
+    {
+        return All<T>().Length;
     }
 
     /// <summary>Boots, presses Connect and waits until the Arena has loaded and its first frames have run.</summary>
