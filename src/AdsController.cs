@@ -62,15 +62,8 @@ public class AdsController : PMMonoSingleton<AdsController>, IIncentivisedAdsPro
         // Reloads the stored view history, dropping any timestamp that is not in the future.
         ReadFromProfile();
 
-        // The provider is asked only when ignoreAdCount is true. Otherwise the answer is false.
-        if (ignoreAdCount)
-        {
-            return m_incentivisedAdsProvider.IsIncentivisedAdAvailable(false);
-        }
-        else
-        {
-            return false;
-        }
+        // The provider answers whether an ad is ready to show.
+        return m_incentivisedAdsProvider.IsIncentivisedAdAvailable(ignoreAdCount);
     }
 
     public void LoadBannerAd()

@@ -32,8 +32,8 @@ BrawlAIController : BrawlBaseController
         m_boostEnergyCost = m_playerData.m_boostEnergyCost;
         m_boostPower = m_playerData.m_boostPower;
 
-        // The integer Random.Range excludes the max, so the index runs from 0 to Count-2.
-        int skinIdx = UnityEngine.Random.Range(0, m_charData.CharacterAvatars.Count - 1);
+        // The integer Random.Range excludes the max, so the index runs from 0 to Count-1.
+        int skinIdx = UnityEngine.Random.Range(0, m_charData.CharacterAvatars.Count);
         // AllBuffered so late joiners apply the skin too.
         photonView.RPC("SetPlayerSkin", PhotonTargets.AllBuffered, photonView.viewID, skinIdx);
     }
@@ -123,7 +123,8 @@ BrawlAIController : BrawlBaseController
             BrawlBaseController hitCont = hit.gameObject.GetComponent<BrawlBaseController>();
             if (hitCont != null )
             {
-                hitCont.OnHit(this);
+                // The other brawler is pushed by its owner's client.
+                hitCont.photonView.RPC("OnHitBy", PhotonTargets.All, photonView.viewID);
                 OnHit(hitCont); // authorotiative bot is hit too, so don't re-trigger it manually
             }
         }

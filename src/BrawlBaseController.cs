@@ -210,4 +210,14 @@ public class BrawlBaseController : Photon.MonoBehaviour, IPunObservable {
     {
 
     }
+
+    [PunRPC]
+    public void OnHitBy(int pusherViewID)
+    {
+        // Sent to every client, and applied only by the one that owns this brawler and moves it.
+        if (photonView.isMine)
+        {
+            OnHit(PhotonView.Find(pusherViewID).GetComponent<BrawlBaseController>());
+        }
+    }
 }

@@ -141,8 +141,8 @@ public class BrawlPlayerController : BrawlBaseController
         BrawlBaseController hitCont = hit.gameObject.GetComponent<BrawlBaseController>();
         if (hitCont != null)
         {
-            // Both sides get pushed.
-            hitCont.OnHit(this);
+            // Both sides get pushed. The other brawler is pushed by its owner's client.
+            hitCont.photonView.RPC("OnHitBy", PhotonTargets.All, photonView.viewID);
             OnHit(hitCont);
         }
     }

@@ -75,10 +75,14 @@ public class BrawlerUI : MonoBehaviour
     void LateUpdate()
     {
         // Do not show the UI if we are not visible to the camera, this way we prevent potential
-        // undesirable behaviour of UI being visible when player is not even in scene
+        // undesirable behaviour of UI being visible when player is not even in scene. The children
+        // are hidden rather than this object, so this keeps running and shows them again.
         if (m_targetRenderer != null)
         {
-            gameObject.SetActive(m_targetRenderer.isVisible);
+            for (int i = 0; i < transform.childCount; i++)
+            {
+                transform.GetChild(i).gameObject.SetActive(m_targetRenderer.isVisible);
+            }
         }
 
         // Always show Player UI above Player GameObject     

@@ -89,11 +89,26 @@ public class IronSourceIncentivisedAdsProvider : MonoBehaviour, IIncentivisedAds
     void InterstitialAdShowFailedEvent(IronSourceError error)
     {
 		Debug.Log ("IronSource InterstitialAdShowFailedEvent:" + error.ToString());
+
+        // ShowInterstitialAd muted the camera audio.
+        AudioSource cameraAudio = Camera.main.GetComponent<AudioSource>();
+        if (cameraAudio != null)
+        {
+            cameraAudio.mute = false;
+        }
     }
     void InterstitialAdClickedEvent() { }
     void InterstitialAdClosedEvent()
     {
         Debug.Log("IronSource InterstitialAdClosedEvent");
+
+        // ShowInterstitialAd muted the camera audio.
+        AudioSource cameraAudio = Camera.main.GetComponent<AudioSource>();
+        if (cameraAudio != null)
+        {
+            cameraAudio.mute = false;
+        }
+
         if (m_interstitialClosedCallback != null)
         {
             m_interstitialClosedCallback();
@@ -119,10 +134,11 @@ public class IronSourceIncentivisedAdsProvider : MonoBehaviour, IIncentivisedAds
 
     void RewardedVideoAdOpenedEvent()
     {
+        // Camera audio stays muted while the ad plays.
         AudioSource cameraAudio = Camera.main.GetComponent<AudioSource>();
         if (cameraAudio != null)
         {
-            Camera.main.GetComponent<AudioSource>().mute = false;
+            Camera.main.GetComponent<AudioSource>().mute = true;
         }
 
         // Per-ad reward state is reset on open, so an earlier ad's reward cannot be paid again for

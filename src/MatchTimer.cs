@@ -32,6 +32,15 @@ public class MatchTimer : Photon.PunBehaviour
         PMMonoSingleton<MeltaLorMessageService>.Instance.Subscribe<StartGameMessage>(OnStartGameMessage);
     }
 
+    void OnDestroy()
+    {
+        // The message service outlives the scene, so the handler goes with the timer.
+        if (PMMonoSingleton<MeltaLorMessageService>.Instance != null)
+        {
+            PMMonoSingleton<MeltaLorMessageService>.Instance.Unsubscribe<StartGameMessage>(OnStartGameMessage);
+        }
+    }
+
     void OnStartGameMessage(StartGameMessage m)
     {
         m_gameStarted = true;

@@ -57,6 +57,7 @@ public class PMBotManager : MonoBehaviour
             // first clear any old ones from last match
 			m_brawlBotPlayers.Clear ();
 			m_agentBotPlayers.Clear ();
+			m_botStates.Clear ();
 
 			// Bots fill the free slots: with 6 max and 2 players, 4 bots are made.
 			int numBots = PhotonNetwork.room.MaxPlayers - PhotonNetwork.room.PlayerCount; 
@@ -87,15 +88,16 @@ public class PMBotManager : MonoBehaviour
 			}
 		}
 
-        // Bot targets include both player spawn points and ball spawn points.
+        // Bot targets include both player spawn points and ball spawn points. Index 0 of each is
+        // the parent's own transform, so both loops start at 1.
         m_botGoToTransforms.Capacity = m_spawnPoints.Length + m_ballSpawnPoints.Length;
 
-        for (int i = 0; i < m_spawnPoints.Length; ++i)
+        for (int i = 1; i < m_spawnPoints.Length; ++i)
         {
             m_botGoToTransforms.Add( m_spawnPoints[i] );
         }
 
-        for (int i = 0; i < m_ballSpawnPoints.Length; ++i)
+        for (int i = 1; i < m_ballSpawnPoints.Length; ++i)
         {
             m_botGoToTransforms.Add( m_ballSpawnPoints[i] );
         }

@@ -135,7 +135,7 @@ public class PMGameManager : PunBehaviour
 
     public void SpawnCrownAtRandomPosition()
     {
-        int randomIndex = UnityEngine.Random.Range(0, m_crownSpawnPoints.Length);
+        int randomIndex = UnityEngine.Random.Range(1, m_crownSpawnPoints.Length);
         Crown.transform.position = m_crownSpawnPoints[randomIndex].position;
     }
 
@@ -196,7 +196,9 @@ public class PMGameManager : PunBehaviour
                 foreach (PhotonPlayer netPlayer in PhotonNetwork.playerList)
                 {
                     //only stop game if the player is dead
-                    BrawlPlayerController playerCharacter = netPlayer.TagObject as BrawlPlayerController;
+                    // OnPhotonInstantiate stores the brawler's GameObject as the TagObject.
+                    GameObject playerObject = netPlayer.TagObject as GameObject;
+                    BrawlPlayerController playerCharacter = playerObject != null ? playerObject.GetComponent<BrawlPlayerController>() : null;
                     if (playerCharacter == null)
                         continue;
 
@@ -221,7 +223,9 @@ public class PMGameManager : PunBehaviour
 
                 if (isAnyoneElseAlive == false)
                 {
-                    // Ends the match for everyone, and yield break stops this check.
+                    // Ends the match for everyone, and yield break stops this check. The flag keeps
+                    // Update from ending it again when the timer runs out.
+                    m_sentGameFinishRPC = true;
                     photonView.RPC("GameFinished", PhotonTargets.AllBuffered);
                     yield break;
                 }

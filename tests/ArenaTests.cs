@@ -51,6 +51,16 @@ public class ArenaTests
         Assert.Equal(Player, Play.Get<BrawlBaseController>(ui, "m_target"));
         Assert.Equal(PhotonNetwork.player.NickName, Play.Get<TextMeshProUGUI>(ui, "m_playerNameText").text);
         Assert.Equal(20f, Play.Get<UnityEngine.UI.Slider>(ui, "m_playerEnergySlider").value);
+
+        BrawlAIController bot = Bot(Player.transform.position + new Vector3(3f, 0f, 3f));
+        Engine.Frame();
+        GameObject botName = Play.Get<TextMeshProUGUI>(Play.All<BrawlerUI>().Single(u => Play.Get<BrawlBaseController>(u, "m_target") == bot), "m_playerNameText").gameObject;
+        bot.transform.position = Player.transform.position + new Vector3(0f, 0f, -30f);
+        Engine.Frame();
+        Assert.False(botName.activeInHierarchy);
+        bot.transform.position = Player.transform.position + new Vector3(3f, 0f, 3f);
+        Engine.Frame();
+        Assert.True(botName.activeInHierarchy);
         Assert.Contains(Crown.transform.position, Children("BallSpawnPoints"));
         Assert.Equal(Crown.transform, Play.Get<Transform>(Play.Find<TargetIndicator>(), "m_target"));
         Assert.True(IronSource.Agent.InterstitialReady);
@@ -171,7 +181,7 @@ public class ArenaTests
         }
         BrawlAIController holder = (BrawlAIController)Crown.CrownOwner;
         Engine.Frame();
-        Vector3[] targets = Children("SpawnPoints").Concat(Children("BallSpawnPoints")).Append(GameObject.FindWithTag("SpawnPoints").transform.position).Append(GameObject.FindWithTag("BallSpawnPoints").transform.position).ToArray();
+        Vector3[] targets = Children("SpawnPoints").Concat(Children("BallSpawnPoints")).ToArray();
         Assert.Contains(Play.Get<Vector3>(holder.GetComponent<NavMeshAgent>(), "m_destination"), targets);
         foreach (BrawlAIController bot in PMBotManager.Bots.Where(b => b != holder && b.GetComponent<NavMeshAgent>().enabled))
         {
@@ -279,7 +289,7 @@ public class ArenaTests
         Assert.False(Play.Get<bool>(FollowPlayerCamera.Instance, "m_shouldFollowPlayer"));
         Assert.Null(Crown.CrownOwner);
         Assert.Null(Crown.transform.parent);
-        Assert.Contains(Crown.transform.position, Children("BallSpawnPoints").Append(GameObject.FindWithTag("BallSpawnPoints").transform.position));
+        Assert.Contains(Crown.transform.position, Children("BallSpawnPoints"));
     }
 
     [Fact]
@@ -310,6 +320,10 @@ public class ArenaTests
         Assert.False(PhotonNetwork.room.IsVisible);
         Assert.True(GameAnimator.parameters.ContainsKey("SetTimeUp"));
         Assert.False(Play.Find<MatchTimer>().IsGameOverYet);
+
+        int crowns = PlayerPrefs.GetInt("PLAYER_CROWNS", 0);
+        Engine.Run(90f);
+        Assert.Equal(crowns, PlayerPrefs.GetInt("PLAYER_CROWNS", 0));
     }
 
     [Fact]
@@ -326,11 +340,13 @@ public class ArenaTests
         Play.ToMatch();
         PhotonNetwork.player.SetScore(3);
         EndByKillingTheBots();
+        AudioSource arenaAudio = Camera.main.GetComponent<AudioSource>();
         Play.Find<GameUI>().OnContinueButtonPressed();
         string log = Play.Logged(() => Engine.Run(0.5f));
 
         Assert.Null(PhotonNetwork.room);
         Assert.Contains("IronSource InterstitialAdShowSucceededEvent", log);
+        Assert.False(arenaAudio.mute);
         Assert.Equal(0, PhotonNetwork.player.GetScore());
         Assert.Equal("Crowns: 5", Play.Get<TextMeshProUGUI>(Play.Find<LauncherUI>(), "m_crownsOwned").text);
 

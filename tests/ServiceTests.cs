@@ -47,15 +47,14 @@ public class ServiceTests
     }
 
     [Fact]
-    public void AdAvailabilityFollowsTheDebugFlagAndTheAdCount()
+    public void AdAvailabilityFollowsTheDebugFlagAndTheProvider()
     {
         Scenes.Boot();
         IronSource.Agent.MakeRewardedVideoAvailable("coins", 30);
-        Assert.False(Ads.IsIncentivisedAdAvailable());
-        Assert.True(Ads.IsIncentivisedAdAvailable(true));
+        Assert.True(Ads.IsIncentivisedAdAvailable());
 
         IronSource.Agent.showRewardedVideo();
-        Assert.False(Ads.IsIncentivisedAdAvailable(true));
+        Assert.False(Ads.IsIncentivisedAdAvailable());
         Scenes.Set(Ads, "m_bDebugNoAdLimit", true);
         Assert.True(Ads.IsIncentivisedAdAvailable());
     }

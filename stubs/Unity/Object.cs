@@ -239,6 +239,7 @@ namespace UnityEngine
         public Transform parent { get { return m_parent; } }
         public Transform root { get { return m_parent == null ? this : m_parent.root; } }
         public int childCount { get { return m_children.Count; } }
+        public Transform GetChild(int index) { return m_children[index]; }
 
         public Vector3 position
         {
