@@ -73,8 +73,7 @@ BrawlAIController : BrawlBaseController
     protected override void PickupCrown()
     {
         m_hasCrown = true;
-        int playerID = photonView.viewID;
-        m_crown.SendCrownClaimedEvent(playerID);
+        m_crown.SendCrownClaimedEvent(photonView.viewID);
     }
 
     public override void LostCrown()

@@ -96,7 +96,7 @@ public class BrawlBaseController : Photon.MonoBehaviour, IPunObservable {
     protected virtual void Start()
     {
         // Create The Player UI and Assign This Script
-        GameObject playerUIGO = Instantiate(m_playerUIPrefab) as GameObject;
+        GameObject playerUIGO = Instantiate(m_playerUIPrefab);
         // RequireReceiver raises an error if the UI prefab has no SetTarget receiver.
         playerUIGO.SendMessage("SetTarget", this, SendMessageOptions.RequireReceiver);
     }

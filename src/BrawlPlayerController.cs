@@ -79,12 +79,11 @@ public class BrawlPlayerController : BrawlBaseController
 
     protected void HandleEnergy()
     {
-        Vector3 rigBodyVel = m_controller.velocity;
         // Vertical velocity is dropped so falling doesn't count as moving.
-        rigBodyVel = new Vector3(m_controller.velocity.x, 0f, m_controller.velocity.z);
+        Vector3 horizontalVelocity = new Vector3(m_controller.velocity.x, 0f, m_controller.velocity.z);
 
         // Energy regenerates only while moving horizontally.
-        if (rigBodyVel.magnitude > 0)
+        if (horizontalVelocity.magnitude > 0)
         {
             m_energy.AddEnergy();
         }
@@ -107,8 +106,7 @@ public class BrawlPlayerController : BrawlBaseController
     {
         m_hasCrown = true;
         m_playerMovement.SetPlayerHasCrown(m_hasCrown);
-        int playerID = photonView.viewID;
-        m_crown.SendCrownClaimedEvent(playerID);
+        m_crown.SendCrownClaimedEvent(photonView.viewID);
     }
 
     public override void LostCrown()

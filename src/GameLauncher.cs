@@ -77,19 +77,19 @@ public class GameLauncher : Photon.PunBehaviour {
     {
         // Each service is created only when none exists yet, so coming back to this scene does not
         // leave duplicates.
-        var ms = FindObjectOfType(typeof(MeltaLorMessageService)) as MeltaLorMessageService;
+        var ms = FindObjectOfType<MeltaLorMessageService>();
         if (ms == null)
         {
             Instantiate(m_messageService);
         }
 
-        var ac = FindObjectOfType(typeof(AdsController)) as AdsController;
+        var ac = FindObjectOfType<AdsController>();
         if (ac == null)
         {
             Instantiate(m_adsService);
         }
 
-        var dd = FindObjectOfType(typeof(DeltaDNAController)) as DeltaDNAController;
+        var dd = FindObjectOfType<DeltaDNAController>();
         if (dd == null)
         {
             Instantiate(m_deltaDNAService);

@@ -138,7 +138,7 @@ public class IronSourceIncentivisedAdsProvider : MonoBehaviour, IIncentivisedAds
         AudioSource cameraAudio = Camera.main.GetComponent<AudioSource>();
         if (cameraAudio != null)
         {
-            Camera.main.GetComponent<AudioSource>().mute = true;
+            cameraAudio.mute = true;
         }
 
         // Per-ad reward state is reset on open, so an earlier ad's reward cannot be paid again for
@@ -161,7 +161,7 @@ public class IronSourceIncentivisedAdsProvider : MonoBehaviour, IIncentivisedAds
 
         if (cameraAudio != null)
         {
-            Camera.main.GetComponent<AudioSource>().mute = false;
+            cameraAudio.mute = false;
         }
 
         Debug.Log("IronSource: RewardedVideoAdClosedEvent");
@@ -179,8 +179,7 @@ public class IronSourceIncentivisedAdsProvider : MonoBehaviour, IIncentivisedAds
 
     void RewardedVideoAvailabilityChangedEvent(bool available)
     {
-        bool rewardVideoAvailability = available ? true : false;
-        Debug.Log("IronSource: RewardedVideoAvailabilityChangedEvent: " + rewardVideoAvailability);
+        Debug.Log("IronSource: RewardedVideoAvailabilityChangedEvent: " + available);
     }
 
     void RewardedVideoAdStartedEvent()
@@ -196,7 +195,7 @@ void RewardedVideoAdEndedEvent()
 
     if (cameraAudio != null)
     {
-        Camera.main.GetComponent<AudioSource>().mute = false;
+        cameraAudio.mute = false;
     }
 }
 
@@ -206,7 +205,7 @@ void RewardedVideoAdRewardedEvent(IronSourcePlacement placement)
 
     if (cameraAudio != null)
     {
-        Camera.main.GetComponent<AudioSource>().mute = false;
+        cameraAudio.mute = false;
     }
 
     // Stored rather than paid here. RewardedVideoAdClosedEvent delivers it.
@@ -222,7 +221,7 @@ void RewardedVideoAdShowFailedEvent(IronSourceError error)
 
     if (cameraAudio != null)
     {
-        Camera.main.GetComponent<AudioSource>().mute = false;
+        cameraAudio.mute = false;
     }
 }
 #endregion

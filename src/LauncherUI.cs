@@ -30,7 +30,7 @@ public class LauncherUI : MonoBehaviour {
 
 		// Registered before the first call so later avatar picks update the image too.
 		m_charSelection.OnSelectedAvatarAction = OnAvatarChanged;
-		this.OnAvatarChanged(m_charSelection.GetCurrentPlayerAvatar() as Sprite);
+		this.OnAvatarChanged(m_charSelection.GetCurrentPlayerAvatar());
 	}
 
 	public void OnConnectClicked()
