@@ -30,7 +30,7 @@ public class BrawlPlayerController : BrawlBaseController
 
         // Skin comes from the locally saved avatar index, default 0. An out-of-range index is
         // rejected in SetPlayerSkin.
-        int skinIdx = PlayerPrefs.GetInt("PLAYER_AVATAR_IDX", 0);
+        int skinIdx = PlayerPrefs.GetInt(CharacterSelection.PF_KEY_AVATAR_IDX, 0);
         photonView.RPC("SetPlayerSkin", PhotonTargets.AllBuffered, photonView.viewID, skinIdx);
     }
 

@@ -25,7 +25,7 @@ public class LauncherUI : MonoBehaviour {
 	{
 		// The label text is used as a format string, so it must contain {0}; the crown count
 		// defaults to 0.
-		m_crownsOwned.text = string.Format(m_crownsOwned.text, PlayerPrefs.GetInt("PLAYER_CROWNS", 0));
+		m_crownsOwned.text = string.Format(m_crownsOwned.text, PlayerPrefs.GetInt(PMGameManager.PF_KEY_CROWNS, 0));
 		TouchScreenKeyboard.hideInput = true;
 
 		// Registered before the first call so later avatar picks update the image too.

@@ -56,7 +56,7 @@ public class TargetIndicator : MonoBehaviour
 
         //Calculate the angle of which the arrow should be rotated to point towards the offscreen object
         //(*Radians to Degrees)
-        float angle = -Mathf.Atan2(relativePosition.x, relativePosition.y) * 180 / Mathf.PI;
+        float angle = -Mathf.Atan2(relativePosition.x, relativePosition.y) * Mathf.Rad2Deg;
 
         //Rotate the arrow
         transform.eulerAngles = new Vector3(0f, 0f, angle);
