@@ -7,8 +7,7 @@ using UnityEngine.AI;
 /// Bot brawler. The master owns and drives it. The NavMeshAgent moves it, and physics takes over
 /// only during knockback.
 /// </summary>
-public class
-BrawlAIController : BrawlBaseController
+public class BrawlAIController : BrawlBaseController
 {
     [SerializeField]
     private Rigidbody m_rigidbody;

@@ -198,9 +198,9 @@ public class Ball : Photon.PunBehaviour, IPunObservable
         if (propertiesThatChanged.ContainsKey(PMGameManager.PlayerDiedProp))
         {
             // The property value is compared against the holder's viewID.
-            int usernameHash = (int)propertiesThatChanged[PMGameManager.PlayerDiedProp];
+            int diedViewID = (int)propertiesThatChanged[PMGameManager.PlayerDiedProp];
 
-            if (BallOwner != null && usernameHash == BallOwner.photonView.viewID)
+            if (BallOwner != null && diedViewID == BallOwner.photonView.viewID)
             {
                 OnOwnerLeft();
             }

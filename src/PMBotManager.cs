@@ -67,13 +67,13 @@ public class PMBotManager : MonoBehaviour
 				// parent's own transform, and it also skips the slots humans use. There must be
 				// enough spawn points and bot names for every free slot.
 				var go = m_playerManager.CreateBot(m_spawnPoints[PhotonNetwork.room.PlayerCount + i + 1], m_botNames[i]);
-				var p1Agent = go.GetComponent<NavMeshAgent> ();
+				var botAgent = go.GetComponent<NavMeshAgent> ();
 
 				// Objects without a NavMeshAgent are not tracked, so the agent, bot and state
 				// lists stay the same length.
-				if (p1Agent != null) 
+				if (botAgent != null) 
                 {
-					m_agentBotPlayers.Add (p1Agent);
+					m_agentBotPlayers.Add (botAgent);
 					var playerController = go.GetComponent<BrawlAIController>();
                     playerController.AssignPlayerCrown(PMGameManager.Crown);
                     m_brawlBotPlayers.Add( playerController );
